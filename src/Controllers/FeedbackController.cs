@@ -6,10 +6,11 @@ using GALREVAN.BaseService.Apis.Models;
 using GALREVAN.BaseService.Business;
 using GALREVAN.BaseService.Business.ViewModels;
 using GALREVAN.BaseService.Entities;
-using GALREVAN.Framework.ApiUtils;
+using GALREVAN.Framework.ApiUtils.Authentication;
 using GALREVAN.Framework.ApiUtils.Controllers;
 using GALREVAN.Framework.Common;
-using GALREVAN.Framework.Common.Responses;
+using GALREVAN.Framework.ApiUtils.Responses;
+using GALREVAN.Framework.ApiUtils.Utils;
 using System;
 using System.Threading.Tasks;
 
@@ -28,8 +29,9 @@ namespace GALREVAN.BaseService.Apis.Controllers
 
         public FeedbackController(
             IFeedbackService feedbackService,
+            IHttpRequestHelper httpRequestHelper,
             ILogger<FeedbackController> logger)
-            : base(logger)
+            : base(httpRequestHelper, logger)
         {
             _feedbackService = feedbackService;
         }

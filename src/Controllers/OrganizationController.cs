@@ -283,6 +283,8 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 // Maps onto the loaded instance. Non-null request values replace stored ones, and
                 // null request values leave them unchanged.
                 entityToUpdate = mapper.Map<OrganizationRequestModel, Organization>(model, entityToUpdate);
+                // The body's Id is mapped too (empty when left out); the unit keeps the id of the route.
+                entityToUpdate.Id = id;
 
                 // The old parent is passed so the service can tell whether the unit moved.
                 var entity = await _organizationService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entityToUpdate, oldParent);
