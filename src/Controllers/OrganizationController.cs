@@ -1,9 +1,11 @@
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 using System.Threading.Tasks;
 using GALREVAN.BaseService.Apis.Models;
 using GALREVAN.BaseService.Business;
+using GALREVAN.BaseService.Business.ViewModels;
 using GALREVAN.BaseService.Entities;
 using GALREVAN.Framework.ApiUtils.Authentication;
 using GALREVAN.Framework.ApiUtils.Responses;
@@ -48,7 +50,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// <returns>List Organizations</returns>
         [HttpGet("filter")]
         [Obsolete("Use api without filter instead.")]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponsePagination<Organization>), 200)]
+        [ProducesResponseType(typeof(ResponsePagination<Organization>), 200)]
         public async Task<IActionResult> GetFilterAsync(
             [FromQuery] int currentPage = 1,
             [FromQuery] int pageSize = 20,
@@ -63,8 +65,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 // The queryString must be a JSON object. The default "{ }" gives an empty model.
                 // Property names are matched case-sensitively by System.Text.Json defaults. A
                 // literal "null" gives a null query, and the next line then throws.
-                GALREVAN.BaseService.Business.ViewModels.OrganizationQueryModel query =
-                    System.Text.Json.JsonSerializer.Deserialize<GALREVAN.BaseService.Business.ViewModels.OrganizationQueryModel>(queryString);
+                var query = JsonSerializer.Deserialize<OrganizationQueryModel>(queryString);
                 // Paging and sort come from the separate query parameters and always override any
                 // matching values inside queryString.
                 query.Sort = sort;
@@ -73,8 +74,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
 
                 // An applicationId supplied to ExecuteFunction takes precedence. The caller's own
                 // ApplicationId is used only when it is null.
-                var Organizations = await _organizationService.GetFilterAsync(applicationId ?? user.ApplicationId, query);
-                return Organizations;
+                return await _organizationService.GetFilterAsync(applicationId ?? user.ApplicationId, query);
             });
         }
 
@@ -93,7 +93,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// </remarks>
         /// <returns>List Organizations</returns>
         [HttpGet]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponsePagination<Organization>), 200)]
+        [ProducesResponseType(typeof(ResponsePagination<Organization>), 200)]
         public async Task<IActionResult> GetAll(
             [FromQuery] string parentCode,
             [FromQuery] int currentPage = 1,
@@ -108,16 +108,14 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 // Same parsing rules as the filter endpoint. parentCode and type are set after
                 // parsing, so they replace values from the JSON. With no parentCode in the URL,
                 // ParentCode becomes null.
-                GALREVAN.BaseService.Business.ViewModels.OrganizationQueryModel query =
-                    System.Text.Json.JsonSerializer.Deserialize<GALREVAN.BaseService.Business.ViewModels.OrganizationQueryModel>(queryString);
+                var query = JsonSerializer.Deserialize<OrganizationQueryModel>(queryString);
                 query.ParentCode = parentCode;
                 query.Sort = sort;
                 query.PageSize = pageSize;
                 query.CurrentPage = currentPage;
                 // The default "" is passed through as an empty string, not null.
                 query.Type = type;
-                var Organizations = await _organizationService.GetAllAsync(applicationId ?? user.ApplicationId, query);
-                return Organizations;
+                return await _organizationService.GetAllAsync(applicationId ?? user.ApplicationId, query);
             });
         }
 
@@ -136,7 +134,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// </remarks>
         /// <returns>List Organizations</returns>
         [HttpGet("bypermission")]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponsePagination<Organization>), 200)]
+        [ProducesResponseType(typeof(ResponsePagination<Organization>), 200)]
         public async Task<IActionResult> GetAllByPermission(
             [FromQuery] string parentCode,
             [FromQuery] int currentPage = 1,
@@ -147,16 +145,14 @@ namespace GALREVAN.BaseService.Apis.Controllers
         {
             return await ExecuteFunction(async (user, applicationId) =>
             {
-                GALREVAN.BaseService.Business.ViewModels.OrganizationQueryModel query =
-                    System.Text.Json.JsonSerializer.Deserialize<GALREVAN.BaseService.Business.ViewModels.OrganizationQueryModel>(queryString);
+                var query = JsonSerializer.Deserialize<OrganizationQueryModel>(queryString);
                 query.ParentCode = parentCode;
                 query.Sort = sort;
                 query.CurrentPage = currentPage;
                 query.PageSize = pageSize;
                 // This differs from GetAll by scoping results to the calling user's id. The type
                 // parameter is not offered here.
-                var Organizations = await _organizationService.GetAllByUserAsync(applicationId ?? user.ApplicationId, user.UserId, query);
-                return Organizations;
+                return await _organizationService.GetAllByUserAsync(applicationId ?? user.ApplicationId, user.UserId, query);
             });
         }
 
@@ -175,15 +171,14 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// </remarks>
         /// <returns>Organization</returns>
         [HttpGet("{id}")]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponseObject<Organization>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<Organization>), 200)]
         public async Task<IActionResult> Get(Guid id)
         {
             return await ExecuteFunction(async (user, applicationId) =>
             {
                 // The lookup is scoped to the application, so an id belonging to another
                 // application is looked up only within the current one.
-                var Organization = await _organizationService.GetAsync(applicationId ?? user.ApplicationId, id);
-                return Organization;
+                return await _organizationService.GetAsync(applicationId ?? user.ApplicationId, id);
             });
         }
 
@@ -201,14 +196,13 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// </remarks>
         /// <returns>Organization</returns>
         [HttpGet("bycode/{code}")]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponseObject<Organization>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<Organization>), 200)]
         public async Task<IActionResult> Get(string code)
         {
             return await ExecuteFunction(async (user, applicationId) =>
             {
                 // The code is matched within the resolved application only.
-                var Organization = await _organizationService.GetByCodeAsync(applicationId ?? user.ApplicationId, code);
-                return Organization;
+                return await _organizationService.GetByCodeAsync(applicationId ?? user.ApplicationId, code);
             });
         }
 
@@ -227,19 +221,18 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// <param name="model"></param>
         /// <returns>A newly created Organization</returns>
         [HttpPost]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponseObject<Organization>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<Organization>), 200)]
         public async Task<IActionResult> Create([FromBody] OrganizationRequestModel model)
         {
             return await ExecuteFunction(async (user, applicationId) =>
             {
                 // The ignore-null mapper copies only members that are not null. Members the client
                 // omits therefore keep the entity's default values.
-                var mapper = GALREVAN.Framework.Common.AutoMapperUtils.GetIgnoreNullMapper<OrganizationRequestModel, Organization>();
+                var mapper = AutoMapperUtils.GetIgnoreNullMapper<OrganizationRequestModel, Organization>();
                 var entity = mapper.Map<Organization>(model);
 
                 // A new entity has no previous parent, so null is passed as the old parent.
-                var Organization = await _organizationService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entity, null);
-                return Organization;
+                return await _organizationService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entity, null);
             });
         }
 
@@ -259,7 +252,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// <param name="model"></param>
         /// <returns>An updated Organization</returns>
         [HttpPut("{id}")]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponseObject<Organization>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<Organization>), 200)]
         public async Task<IActionResult> Update(Guid id, [FromBody] OrganizationRequestModel model)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -269,7 +262,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 if (entityToUpdate == null)
                 {
                     // The message text is the error key the caller receives.
-                    throw new ArgumentException($"OrganizationNotFound");
+                    throw new ArgumentException("OrganizationNotFound");
                 }
                 // The current parent is captured before it is overwritten, so the service receives
                 // both the old and the new parent.
@@ -279,7 +272,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 // members.
                 entityToUpdate.ParentId = model.ParentId;
 
-                var mapper = GALREVAN.Framework.Common.AutoMapperUtils.GetIgnoreNullMapper<OrganizationRequestModel, Organization>();
+                var mapper = AutoMapperUtils.GetIgnoreNullMapper<OrganizationRequestModel, Organization>();
                 // Maps onto the loaded instance. Non-null request values replace stored ones, and
                 // null request values leave them unchanged.
                 entityToUpdate = mapper.Map<OrganizationRequestModel, Organization>(model, entityToUpdate);
@@ -287,8 +280,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 entityToUpdate.Id = id;
 
                 // The old parent is passed so the service can tell whether the unit moved.
-                var entity = await _organizationService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entityToUpdate, oldParent);
-                return entity;
+                return await _organizationService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entityToUpdate, oldParent);
             });
         }
 
@@ -308,7 +300,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// <param name="id"></param>
         /// <returns>A deleted Organization</returns>
         [HttpDelete("{id}")]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponseObject<Organization>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<Organization>), 200)]
         public async Task<IActionResult> Delete(Guid id)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -317,10 +309,9 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 var entity = await _organizationService.GetAsync(applicationId ?? user.ApplicationId, id);
                 if (entity == null)
                 {
-                    throw new ArgumentException($"OrganizationNotFound");
+                    throw new ArgumentException("OrganizationNotFound");
                 }
-                var Organization = await _organizationService.DeleteAsync(applicationId ?? user.ApplicationId, id);
-                return Organization;
+                return await _organizationService.DeleteAsync(applicationId ?? user.ApplicationId, id);
             });
         }
 
@@ -340,15 +331,14 @@ namespace GALREVAN.BaseService.Apis.Controllers
         /// <param name="deleteIds"></param>
         /// <returns>Whether the Organizations were deleted</returns>
         [HttpPost("delete/many")]
-        [ProducesResponseType(typeof(GALREVAN.Framework.ApiUtils.Responses.ResponseObject<bool>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<bool>), 200)]
         public async Task<IActionResult> DeleteMany([FromBody] Guid[] deleteIds)
         {
             // Unlike single delete, no existence check is made here. How missing or duplicate ids
             // are handled is up to the service. An empty array is passed through as is.
             return await ExecuteFunction(async (user, applicationId) =>
             {
-                var Organization = await _organizationService.DeleteManyAsync(applicationId ?? user.ApplicationId, deleteIds);
-                return Organization;
+                return await _organizationService.DeleteManyAsync(applicationId ?? user.ApplicationId, deleteIds);
             });
         }
     }
