@@ -42,8 +42,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
         {
             return await ExecuteFunction(async (RequestUser user, Guid? applicationId) =>
             {
-                var data = await _feedbackService.GetAsync(applicationId ?? user.ApplicationId, id);
-                return data;
+                return await _feedbackService.GetAsync(applicationId ?? user.ApplicationId, id);
             });
         }
 
@@ -83,8 +82,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 queryModel.PageSize = size;
                 queryModel.CurrentPage = page;
 
-                var data = await _feedbackService.GetAllAsync(applicationId ?? user.ApplicationId, queryModel);
-                return data;
+                return await _feedbackService.GetAllAsync(applicationId ?? user.ApplicationId, queryModel);
             });
         }
 
@@ -100,9 +98,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 entity.Username = user.UserName;
                 entity.UserFullname = user.FullName;
 
-                var data = await _feedbackService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entity);
-
-                return data;
+                return await _feedbackService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entity);
             });
         }
 
@@ -121,9 +117,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
                 var mapper = AutoMapperUtils.GetIgnoreNullMapper<FeedbackRequestModel, Feedback>();
                 entity = mapper.Map<FeedbackRequestModel, Feedback>(model, entity);
 
-                var data = await _feedbackService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entity);
-
-                return data;
+                return await _feedbackService.SaveAsync(user.UserId, applicationId ?? user.ApplicationId, entity);
             });
         }
 
@@ -139,9 +133,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
                     throw new ArgumentException("FeedbackNotFound");
                 }
 
-                var data = await _feedbackService.DeleteAsync(applicationId ?? user.ApplicationId, id);
-
-                return data;
+                return await _feedbackService.DeleteAsync(applicationId ?? user.ApplicationId, id);
             });
         }
 
@@ -151,9 +143,7 @@ namespace GALREVAN.BaseService.Apis.Controllers
         {
             return await ExecuteFunction(async (RequestUser user, Guid? applicationId) =>
             {
-                var data = await _feedbackService.DeleteManyAsync(applicationId ?? user.ApplicationId, deleteIds);
-
-                return data;
+                return await _feedbackService.DeleteManyAsync(applicationId ?? user.ApplicationId, deleteIds);
             });
         }
     }
